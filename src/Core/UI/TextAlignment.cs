@@ -1,0 +1,9 @@
+namespace LionOfNemea.Core.UI
+{
+    public enum TextAlignment
+    {
+        taLeft,
+        taCenter,
+        taRight,
+    }
+}

@@ -1,0 +1,8 @@
+namespace LionOfNemea.Core.Widgets
+{
+    public enum SlideDirection
+    {        
+        SlideVertical,
+        SlideHorizontal,
+    }
+}

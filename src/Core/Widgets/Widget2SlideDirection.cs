@@ -1,0 +1,8 @@
+namespace LionOfNemea.Core.Widgets
+{
+    public enum Widget2SlideDirection
+    {        
+        Horizontal,
+        Vertical,
+    }
+}

@@ -1,0 +1,10 @@
+namespace LionOfNemea.Core.Widgets
+{
+    enum Widget2State
+    {
+        TransitionOn,
+        Active,
+        TransitionOff,
+        Hidden,
+    }
+}

@@ -1,0 +1,10 @@
+namespace LionOfNemea.Core.Widgets
+{
+    public enum WidgetState
+    {
+        TransitionOn,
+        Active,
+        TransitionOff,
+        Hidden,
+    }
+}

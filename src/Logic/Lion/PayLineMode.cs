@@ -1,0 +1,8 @@
+namespace LionOfNemea.Logic.Lion
+{
+    public enum PayLineMode
+    {
+        Lines,
+        Ways
+    }
+}

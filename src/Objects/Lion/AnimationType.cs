@@ -1,0 +1,8 @@
+namespace LionOfNemea.Objects.Lion
+{
+    public enum AnimationType
+    {
+        RunOnce,
+        Loop
+    }
+}

@@ -1,0 +1,9 @@
+namespace LionOfNemea.UI.Menu
+{
+    public enum DialogCloseReason
+    {
+        UserClosed,
+        Purchased,
+        Error,
+    }
+}

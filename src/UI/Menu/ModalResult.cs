@@ -1,0 +1,12 @@
+namespace LionOfNemea.UI.Menu
+{
+    public enum ModalResult
+    {        
+        mrNone,
+        mrYes,
+        mrNo,
+        mrOk,
+        mrContact,
+    }
+
+}
