@@ -2,7 +2,6 @@ namespace LionOfNemea.Core.Particles
 {
     using System;
     using System.Collections.Generic;
-    using Helper;
     using Interfaces;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Content;

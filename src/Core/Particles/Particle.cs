@@ -2,7 +2,6 @@ namespace LionOfNemea.Core.Particles
 {
     using System;
     using LionOfNemea.Core.Animation;
-    using LionOfNemea.Core.Helper;
     using LionOfNemea.Core.SpriteBatchExt;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Content;

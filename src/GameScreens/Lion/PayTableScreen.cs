@@ -9,13 +9,10 @@ using LionOfNemea.Core.UI;
 using LionOfNemea.Core.Widgets;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Content;
-using LionOfNemea.Core.Content;
 using LionOfNemea.Logic;
 using LionOfNemea.Logic.Lion;
-using LionOfNemea.Core.Library.Animation.Tools;
 using LionOfNemea.Core.Interfaces;
 using LionOfNemea.Core.Localization;
-using LionOfNemea.Core.Localization.Content;
 #if WINDOWS
 using Microsoft.Xna.Framework.Input;
 #else

@@ -258,7 +258,7 @@ namespace LionOfNemea.Objects.Lion
 
                 totalAnimationFrames += (int)(time * (float)animationFramesPerSecond / (float)AnimationFrameCount);
 
-                if (animationType == AnimationType.Single)
+                if (animationType == AnimationType.RunOnce)
                 {
                     Enabled = index <= animationIndex;
 

@@ -308,7 +308,7 @@ namespace LionOfNemea.Reels.Lion
 			stopValues = new SlotMatrix();
 			oldStopValues = new SlotMatrix();
 
-			payLines = new PayLines((GameSettings.WaysToWin ? PayLineMode.WaysToWin : PayLineMode.Normal));
+			payLines = new PayLines((GameSettings.WaysToWin ? PayLineMode.Ways : PayLineMode.Lines));
 			animationMap = new int[5, 4];
 			dlgBox = dlgbox;
 			aniPlayer = new AnimationPlayer(manager, this);

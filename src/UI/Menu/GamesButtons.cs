@@ -171,7 +171,7 @@ namespace LionOfNemea.UI.Menu
 
 				if (rect2.Intersects(rect1)) 
 				{
-					if (Games[i] != MultiGameType.Invalid) 
+					if (Games[i] != MultiGameType.None) 
 					{
 						index = i;					
 						return true;

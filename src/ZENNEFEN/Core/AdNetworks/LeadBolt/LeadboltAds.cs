@@ -1,5 +1,3 @@
-using Android.Util;
-using Android.Views;
 using Android.Content;
 
 using LionOfNemea;
