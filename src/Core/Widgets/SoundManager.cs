@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Media;
 using LionOfNemea.Core.Interfaces;
+using LionOfNemea.Core.Logic;
 
 namespace LionOfNemea.Core.Widgets
 {
@@ -12,7 +13,8 @@ namespace LionOfNemea.Core.Widgets
     /// Plays the game's sounds by name. An asset loaded from "Path/To/name" plays as "name"
     /// unless it is loaded under another name. Sounds are SoundEffects: PlaySoundNew overlaps,
     /// PlaySound keeps one instance per name. Music are named instances that loop or stop, one of
-    /// them the background loop; songs go through the MediaPlayer. SoundOn and MusicOn gate them.
+    /// them the background loop; songs go through the MediaPlayer. SoundOn and MusicOn gate them
+    /// and are kept in the player's account.
     /// </summary>
     public class SoundManager : ISoundManager, IDisposable
     {
@@ -25,8 +27,8 @@ namespace LionOfNemea.Core.Widgets
         private readonly Dictionary<string, Song> songs = new Dictionary<string, Song>();
         private string musicLoop;
         private bool musicLoopPaused;
-        private bool soundOn = true;
-        private bool musicOn = true;
+        private bool soundOn = PlayerAccount.Instance.SoundOn;
+        private bool musicOn = PlayerAccount.Instance.MusicOn;
 
         #endregion
 
@@ -40,6 +42,7 @@ namespace LionOfNemea.Core.Widgets
             set
             {
                 soundOn = value;
+                PlayerAccount.Instance.SoundOn = value;
                 if (!soundOn)
                     lock (sounds)
                         foreach (var instance in soundInstances.Values)
@@ -53,6 +56,7 @@ namespace LionOfNemea.Core.Widgets
             set
             {
                 musicOn = value;
+                PlayerAccount.Instance.MusicOn = value;
                 if (!musicOn)
                 {
                     lock (sounds)
