@@ -82,13 +82,18 @@ namespace LionOfNemea.Tests
             {
                 if (++frames > 3000)
                     throw new TimeoutException("The script took more than 3000 frames");
-                if (current.Steps.MoveNext())
+                if (current.Steps != null && current.Steps.MoveNext())
                     return;
             }
             catch (Exception e)
             {
                 current.Error = e;
             }
+            // What a script left loading on a thread ends before its managers go.
+            current.Steps = null;
+            foreach (var component in Components)
+                if (component is WidgetManager && ((WidgetManager)component).InGameLoading && frames < 3000)
+                    return;
             foreach (var component in new List<IGameComponent>(Components))
                 if (component is IDisposable)
                     ((IDisposable)component).Dispose();
