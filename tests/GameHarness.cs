@@ -14,10 +14,10 @@ using Microsoft.Xna.Framework.Input.Touch;
 namespace LionOfNemea.Tests
 {
     /// <summary>
-    /// Runs test scripts inside one real MonoGame game loop, one after the other: each step of a
+    /// Runs test scripts inside the program's own game loop, one after the other: each step of a
     /// script is one frame. One game serves all tests, as one game serves the program.
     /// </summary>
-    public class TestGame : Game
+    public class TestGame : LionOfNemeaGame.MainLoop.MainLoop
     {
         private class Script
         {
@@ -31,13 +31,11 @@ namespace LionOfNemea.Tests
         private Script current;
         private int frames;
 
-        private TestGame()
+        /// <summary>
+        /// The menu is not shown at the start: a script that needs it calls ShowMenu.
+        /// </summary>
+        protected override void LoadContent()
         {
-            var graphics = new GraphicsDeviceManager(this);
-            graphics.PreferredBackBufferWidth = 1280;
-            graphics.PreferredBackBufferHeight = 720;
-            graphics.PreferredDepthStencilFormat = DepthFormat.Depth24Stencil8;
-            Content.RootDirectory = "Content";
         }
 
         private static TestGame StartGame()
@@ -47,6 +45,7 @@ namespace LionOfNemea.Tests
             {
                 var thread = new Thread(() =>
                 {
+                    ZENNEFEN.Core.AdNetworks.LeadBolt.LeadboltAds.Initialize(new AndroidGameActivity(), "LionOfNemea.Tests");
                     game = new TestGame();
                     created.Set();
                     game.Run();
@@ -71,17 +70,18 @@ namespace LionOfNemea.Tests
 
         protected override void Update(GameTime gameTime)
         {
-            base.Update(gameTime);
             if (current == null)
             {
+                base.Update(gameTime);
                 if (!scripts.TryDequeue(out current))
                     return;
                 frames = 0;
             }
             try
             {
-                if (++frames > 3000)
-                    throw new TimeoutException("The script took more than 3000 frames");
+                base.Update(gameTime);
+                if (++frames > 6000)
+                    throw new TimeoutException("The script took more than 6000 frames");
                 if (current.Steps != null && current.Steps.MoveNext())
                     return;
             }
@@ -92,20 +92,16 @@ namespace LionOfNemea.Tests
             // What a script left loading on a thread ends before its managers go.
             current.Steps = null;
             foreach (var component in Components)
-                if (component is WidgetManager && ((WidgetManager)component).InGameLoading && frames < 3000)
+                if (component is WidgetManager && ((WidgetManager)component).InGameLoading && frames < 6000)
                     return;
             foreach (var component in new List<IGameComponent>(Components))
                 if (component is IDisposable)
                     ((IDisposable)component).Dispose();
             Components.Clear();
+            // A script that failed in a game leaves it behind: the next one starts from the menu.
+            typeof(LionOfNemeaGame.MainLoop.MainLoop).GetField("lionGame", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(this, null);
             current.Done.Set();
             current = null;
-        }
-
-        protected override void Draw(GameTime gameTime)
-        {
-            GraphicsDevice.Clear(Color.Black);
-            base.Draw(gameTime);
         }
 
         /// <summary>

@@ -28,6 +28,7 @@ namespace LionOfNemea.Tests
             public Slotmachine Slot;
             public Player Player;
             public List<SlotMachineState> States = new List<SlotMachineState>();
+            public int Finished;
 
             public IEnumerable<object> Setup(TestGame game, int lines)
             {
@@ -39,6 +40,7 @@ namespace LionOfNemea.Tests
                 Player.UpdatePunkteKonto(1000000);
                 Slot = new Slotmachine(Manager, null, new DialogBox(Manager, null));
                 Slot.Player = Player;
+                Slot.OnFinished += (s, e) => Finished++;
                 foreach (var step in game.Start(Manager))
                     yield return step;
                 Slot.Initialize();
@@ -61,6 +63,7 @@ namespace LionOfNemea.Tests
             public IEnumerable<object> Spin()
             {
                 States.Clear();
+                Finished = 0;
                 Slot.Start();
                 States.Add(Slot.SlotState);
                 for (int i = 0; i < 400 && Slot.SlotState != SlotMachineState.Ready && Slot.SlotState != SlotMachineState.Animation; i++)
@@ -99,14 +102,12 @@ namespace LionOfNemea.Tests
             var rig = new Rig();
             foreach (var step in rig.Setup(game, 5))
                 yield return step;
-            int finished = 0;
-            rig.Slot.OnFinished += (s, e) => finished++;
             foreach (var step in rig.SpinUntil(false))
                 yield return step;
 
             rig.States.Remove(SlotMachineState.Nudge);
             Assert.Equal(new[] { SlotMachineState.Starting, SlotMachineState.Spinning, SlotMachineState.Finished, SlotMachineState.Ready }, rig.States);
-            Assert.Equal(1, finished);
+            Assert.Equal(1, rig.Finished);
         }
 
         [Fact]

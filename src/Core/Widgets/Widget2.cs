@@ -241,14 +241,18 @@ namespace LionOfNemea.Core.Widgets
         {
         }
 
+        /// <summary>
+        /// Passes the input to this widget, then to the children that were visible before it: a
+        /// child that a tap shows does not take that tap too.
+        /// </summary>
         public virtual void HandleInput(TouchCollection touchState, List<GestureSample> gestures)
         {
             if (!visible)
                 return;
+            var receivers = children.FindAll(child => child.Visible);
             DoHandleInput(touchState, gestures);
-            foreach (var child in children.ToArray())
-                if (child.Visible)
-                    child.HandleInput(touchState, gestures);
+            foreach (var child in receivers)
+                child.HandleInput(touchState, gestures);
         }
 
         public void SetFocus()
