@@ -34,7 +34,7 @@ namespace LionOfNemea.Tests
         /// <summary>
         /// The menu is not shown at the start: a script that needs it calls ShowMenu.
         /// </summary>
-        protected override void LoadContent()
+        protected override void BeginRun()
         {
         }
 

@@ -52,7 +52,10 @@ namespace LionOfNemeaGame.MainLoop
             base.Initialize();
         }
 
-        protected override void LoadContent()
+        /// <summary>
+        /// The menu comes once the game is initialized: a component added before is not.
+        /// </summary>
+        protected override void BeginRun()
         {
             ShowMenu();
         }

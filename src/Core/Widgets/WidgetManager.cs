@@ -5,6 +5,7 @@ using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using LionOfNemea.Core.Interfaces;
 
@@ -34,6 +35,9 @@ namespace LionOfNemea.Core.Widgets
         private bool loadingComplete;
         private Exception loadingError;
         private volatile bool inGameLoading;
+        private const float FlickDistance = 40f;
+        private MouseState lastMouse;
+        private Vector2 pressPosition;
 
         #endregion
 
@@ -193,7 +197,7 @@ namespace LionOfNemea.Core.Widgets
                 var gestures = new List<GestureSample>();
                 while (TouchPanel.IsGestureAvailable)
                     gestures.Add(TouchPanel.ReadGesture());
-                HandleInput(TouchPanel.GetState(), gestures);
+                HandleInput(MouseTouch(TouchPanel.GetState(), gestures, gameTime), gestures);
             }
 
             foreach (var widget in Widgets)
@@ -237,6 +241,31 @@ namespace LionOfNemea.Core.Widgets
                 spriteBatch = null;
             }
             base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// The mouse as a finger where the platform does not make it one (TouchPanel.EnableMouseTouchPoint
+        /// and EnableMouseGestures): the left button is a touch, its release a Tap, or a Flick when it moved.
+        /// </summary>
+        private TouchCollection MouseTouch(TouchCollection touches, List<GestureSample> gestures, GameTime gameTime)
+        {
+            MouseState mouse = Mouse.GetState();
+            bool down = mouse.LeftButton == ButtonState.Pressed, wasDown = lastMouse.LeftButton == ButtonState.Pressed;
+            var position = new Vector2(mouse.X, mouse.Y);
+            lastMouse = mouse;
+            if (touches.Count > 0 || !TouchPanel.EnableMouseTouchPoint || !(down || wasDown))
+                return touches;
+            if (down && !wasDown)
+                pressPosition = position;
+            if (!down && TouchPanel.EnableMouseGestures && gestures.Count == 0)
+            {
+                Vector2 delta = position - pressPosition;
+                gestures.Add(delta.Length() < FlickDistance
+                    ? new GestureSample(GestureType.Tap, gameTime.TotalGameTime, position, Vector2.Zero, Vector2.Zero, Vector2.Zero)
+                    : new GestureSample(GestureType.Flick, gameTime.TotalGameTime, Vector2.Zero, Vector2.Zero, delta, Vector2.Zero));
+            }
+            var state = down ? (wasDown ? TouchLocationState.Moved : TouchLocationState.Pressed) : TouchLocationState.Released;
+            return new TouchCollection(new[] { new TouchLocation(0, state, position) });
         }
 
         private IWidget[] Widgets
