@@ -30,6 +30,7 @@ namespace LionOfNemea.Tests
         private static readonly Lazy<TestGame> instance = new Lazy<TestGame>(StartGame);
         private Script current;
         private int frames;
+        private int endFrame;
 
         /// <summary>
         /// The menu is not shown at the start: a script that needs it calls ShowMenu.
@@ -90,9 +91,11 @@ namespace LionOfNemea.Tests
                 current.Error = e;
             }
             // What a script left loading on a thread ends before its managers go.
+            if (current.Steps != null)
+                endFrame = frames;
             current.Steps = null;
             foreach (var component in Components)
-                if (component is WidgetManager && ((WidgetManager)component).InGameLoading && frames < 6000)
+                if (component is WidgetManager && ((WidgetManager)component).InGameLoading && frames < endFrame + 600)
                     return;
             foreach (var component in new List<IGameComponent>(Components))
                 if (component is IDisposable)

@@ -40,8 +40,8 @@ namespace LionOfNemea.Core.Widgets
         {
             lock (timers)
             {
-                Timer timer;
-                if (timers.TryGetValue(name, out timer))
+                Timer timer = Find(name);
+                if (timer != null)
                     Start(timer, timer.Duration);
             }
         }
@@ -50,8 +50,8 @@ namespace LionOfNemea.Core.Widgets
         {
             lock (timers)
             {
-                Timer timer;
-                if (!timers.TryGetValue(name, out timer))
+                Timer timer = Find(name);
+                if (timer == null)
                     timers[name] = timer = new Timer { Duration = time };
                 Start(timer, time);
             }
@@ -61,8 +61,8 @@ namespace LionOfNemea.Core.Widgets
         {
             lock (timers)
             {
-                Timer timer;
-                if (timers.TryGetValue(name, out timer))
+                Timer timer = Find(name);
+                if (timer != null)
                     timer.Running = false;
             }
         }
@@ -74,8 +74,8 @@ namespace LionOfNemea.Core.Widgets
         {
             lock (timers)
             {
-                Timer timer;
-                if (!timers.TryGetValue(name, out timer) || !timer.Elapsed)
+                Timer timer = Find(name);
+                if (timer == null || !timer.Elapsed)
                     return false;
                 timer.Elapsed = false;
                 return true;
@@ -89,8 +89,8 @@ namespace LionOfNemea.Core.Widgets
         {
             lock (timers)
             {
-                Timer timer;
-                return !timers.TryGetValue(name, out timer) || !timer.Running;
+                Timer timer = Find(name);
+                return timer == null || !timer.Running;
             }
         }
 
@@ -98,8 +98,8 @@ namespace LionOfNemea.Core.Widgets
         {
             lock (timers)
             {
-                Timer timer;
-                if (timers.TryGetValue(name, out timer))
+                Timer timer = Find(name);
+                if (timer != null)
                     timer.Elapsed = false;
             }
         }
@@ -108,8 +108,8 @@ namespace LionOfNemea.Core.Widgets
         {
             lock (timers)
             {
-                Timer timer;
-                if (timers.TryGetValue(name, out timer))
+                Timer timer = Find(name);
+                if (timer != null)
                     timer.Elapsed = true;
             }
         }
@@ -118,10 +118,8 @@ namespace LionOfNemea.Core.Widgets
         {
             lock (timers)
             {
-                Timer timer;
-                if (timers.TryGetValue(name, out timer) && timer.Running)
-                    return timer.Left;
-                return TimeSpan.Zero;
+                Timer timer = Find(name);
+                return timer != null && timer.Running ? timer.Left : TimeSpan.Zero;
             }
         }
 
@@ -144,6 +142,13 @@ namespace LionOfNemea.Core.Widgets
                     }
                 }
             }
+        }
+
+        private Timer Find(string name)
+        {
+            Timer timer;
+            timers.TryGetValue(name, out timer);
+            return timer;
         }
 
         private static void Start(Timer timer, TimeSpan time)
