@@ -60,7 +60,8 @@ namespace LionOfNemea.GameScreens.Lion
             : base(manager, parent)
         {
             player = new Player(manager, this);
-            slot = new Slotmachine(manager, this, dlgBox = new DialogBox(manager, this));
+            dlgBox = new DialogBox(manager, this);
+            slot = new Slotmachine(manager, this, dlgBox);
             slot.Player = player;
             bar = new SlotGameBar(manager, this);
             player.PlayerUI = bar;

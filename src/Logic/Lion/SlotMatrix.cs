@@ -62,6 +62,8 @@ namespace LionOfNemea.Logic.Lion
                 nudged[i] = canNudge && values[i, 0] == SlotSymbol.Scatter2;
 
             pars.Generate(this, featureGame);
+            if (System.Array.IndexOf(nudged, true) < 0)
+                return;
             for (int i = 0; i < ReelCount; i++)
                 if (nudged[i])
                     stops[i] = oldStops[i] - 1;
