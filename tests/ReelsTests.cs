@@ -181,6 +181,7 @@ namespace LionOfNemea.Tests
             Assert.Equal(10, rig.Slot.PayLines.LineCount);
             Assert.Equal(10, PlayerAccount.Instance.LineCount);
             Assert.Equal(10, rig.Player.Logic.LineCount);
+            Assert.Equal(10 * rig.Player.Logic.EinsatzLinie, rig.Player.PlayerUI.Einsatz);
             while (rig.Manager.InGameLoading)
                 yield return null;
         }

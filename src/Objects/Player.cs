@@ -44,7 +44,7 @@ namespace LionOfNemea.Objects
         public int LineCount
         {
             get { return logic.LineCount; }
-            set { LogicChanged(); }
+            set { PlayerAccount.Instance.LineCount = value; LogicChanged(); }
         }
 
         public SlotGameBar PlayerUI

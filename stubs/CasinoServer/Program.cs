@@ -1,5 +1,5 @@
 // Stand-in for the casino server of Lion of Nemea: the real game server is not rebuilt.
-// A plain HttpListener on 127.0.0.1 and the port given on the command line (5080 if none) that
+// A plain HttpListener on 127.0.0.1 and localhost and the port given on the command line (5080 if none) that
 // answers the seven methods of Core.Net.CasinoClient in the form it reads: the posted body is the
 // Base64 of "name=value&..." and the answer is "key=value" lines with errorcode and method.
 // A login gives each user id a player number, updatecredits records the credits, queryrandom
@@ -24,6 +24,7 @@ namespace CasinoServer
             string prefix = "http://127.0.0.1:" + (args.Length > 0 ? args[0] : "5080") + "/";
             var listener = new HttpListener();
             listener.Prefixes.Add(prefix);
+            listener.Prefixes.Add(prefix.Replace("127.0.0.1", "localhost"));
             listener.Start();
             Console.WriteLine("Casino server stand-in on " + prefix);
             while (true)
