@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
+using System.Threading;
 using LionOfNemea.Core.Localization;
 using LionOfNemea.Core.UI2;
 using LionOfNemea.Core.Widgets;
 using LionOfNemea.UI;
 using LionOfNemea.UI.Menu;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
 using Xunit;
 
 namespace LionOfNemea.Tests
@@ -79,10 +83,41 @@ namespace LionOfNemea.Tests
             Assert.Equal(Color.White, panel.Color);
 
             panel.Hooks.Clear();
-            panel.ExecuteOutTransition(new Widget2FadeTransition { TransitionDirection = -1, TransitionTime = TimeSpan.FromMilliseconds(200) });
+            var fadeOut = new Widget2FadeTransition { TransitionDirection = -1, TransitionTime = TimeSpan.FromMilliseconds(200) };
+            panel.ExecuteOutTransition(fadeOut);
             panel.Update(TestGame.Step(250));
             Assert.Equal(new[] { "afterOut" }, panel.Hooks);
             Assert.False(panel.Visible);
+            Assert.Equal(0f, fadeOut.TransitionPosition);
+
+            // Without a time the transition ends at the first update.
+            panel.Hooks.Clear();
+            panel.ExecuteInTransition(new Widget2FadeTransition { TransitionDirection = 1 });
+            panel.Update(TestGame.Step(16));
+            Assert.Equal(new[] { "enter", "afterIn" }, panel.Hooks);
+        }
+
+        private class FadingWidget : Widget
+        {
+            public FadingWidget() : base(null, null) { }
+        }
+
+        [Fact]
+        public void AWidgetFadesOutToNothingAndExitsOnce()
+        {
+            var widget = new FadingWidget();
+            int exits = 0;
+            widget.OnExitWidget += (s, e) => exits++;
+            widget.FadeOutTransition(TimeSpan.FromMilliseconds(200));
+            widget.Update(TestGame.Step(250));
+            Assert.False(widget.Visible);
+            Assert.Equal(0, widget.Color.A);
+
+            widget.Visible = true;
+            widget.ExitWidget(false, false, TimeSpan.Zero);
+            widget.Update(TestGame.Step(16));
+            widget.Update(TestGame.Step(16));
+            Assert.Equal(1, exits);
         }
 
         #endregion
@@ -200,6 +235,53 @@ namespace LionOfNemea.Tests
             Assert.Equal(1, insideClicks);
         }
 
+        private class LoadedByHand : Dialog
+        {
+            public readonly List<int> ShownOn = new List<int>();
+
+            public LoadedByHand(WidgetManager manager) : base(manager)
+            {
+                ManualLoading = true;
+                Visible = false;
+            }
+
+            protected override bool DoBeforeShow()
+            {
+                ShownOn.Add(Environment.CurrentManagedThreadId);
+                return base.DoBeforeShow();
+            }
+        }
+
+        [Fact]
+        public void DialogsLoadedByHandShowOnTheGameLoopWhereEachIsAsked()
+        {
+            TestGame.Run(ShowLoadedByHand);
+        }
+
+        private static IEnumerable<object> ShowLoadedByHand(TestGame game)
+        {
+            int gameThread = Environment.CurrentManagedThreadId;
+            var manager = game.CreateManager();
+            manager.CreateContent("menu", "Content");
+            var centred = new LoadedByHand(manager);
+            var atPoint = new LoadedByHand(manager);
+            manager.AddWidget(centred);
+            manager.AddWidget(atPoint);
+            foreach (var step in game.Start(manager))
+                yield return step;
+            centred.LoadContent(manager.ContentByName("menu"));
+            Assert.False(centred.IsLoaded);
+
+            atPoint.BeginShowEx(new Vector2(400, 300));
+            centred.BeginShow();
+            for (int i = 0; i < 600 && !(centred.Visible && atPoint.Visible); i++)
+                yield return null;
+            Assert.Equal(new Vector2(640 - centred.Width / 2, 360 - centred.Height / 2), centred.TopLeft);
+            Assert.Equal(new Vector2(400 - atPoint.Width / 2, 300 - atPoint.Height / 2), atPoint.TopLeft);
+            Assert.Equal(new[] { gameThread }, centred.ShownOn);
+            Assert.Equal(new[] { gameThread }, atPoint.ShownOn);
+        }
+
         [Fact]
         public void TapOnAGameBarButtonRaisesTheBarsButtonClick()
         {
@@ -223,6 +305,78 @@ namespace LionOfNemea.Tests
             yield return null;
             TestGame.Tap(manager, 200, 660);
             Assert.Equal(new[] { SlotGameBarButton.Start, SlotGameBarButton.Paytable }, clicked);
+        }
+
+        #endregion
+
+        #region Loading and sounds
+
+        private class LoadProbe : Widget2
+        {
+            private readonly List<string> log;
+            public readonly string Name;
+
+            public LoadProbe(WidgetManager manager, List<string> log, string name) : base(manager, null)
+            {
+                this.log = log;
+                Name = name;
+            }
+
+            protected override void DoLoadContent(ContentManager content)
+            {
+                lock (log)
+                    log.Add(Name + " start");
+                Thread.Sleep(300);
+                lock (log)
+                    log.Add(Name + " end");
+            }
+        }
+
+        [Fact]
+        public void AWidgetAddedWhileTheFirstLoadRunsLoadsAfterIt()
+        {
+            TestGame.Run(AddWhileLoading);
+        }
+
+        private static IEnumerable<object> AddWhileLoading(TestGame game)
+        {
+            var log = new List<string>();
+            var manager = game.CreateManager();
+            manager.AddWidget(new LoadProbe(manager, log, "first"));
+            game.Components.Add(manager);
+            bool started = false;
+            for (int i = 0; i < 600 && !started; i++)
+            {
+                yield return null;
+                lock (log)
+                    started = log.Contains("first start");
+            }
+            manager.AddWidget(new LoadProbe(manager, log, "added"));
+            foreach (var step in TestGame.UntilLoaded(manager))
+                yield return step;
+            Assert.Equal(new[] { "first start", "first end", "added start", "added end" }, log);
+        }
+
+        [Fact]
+        public void TheMusicLoopAskedForWhileTheMusicIsOffPlaysOnceItIsOn()
+        {
+            TestGame.Run(MusicLoop);
+        }
+
+        private static IEnumerable<object> MusicLoop(TestGame game)
+        {
+            var manager = game.CreateManager();
+            var sound = (SoundManager)manager.SoundManager;
+            sound.LoadMusic(manager.ContentByName("default"), "Core/Sounds/musicloopwait");
+            sound.MusicOn = false;
+            sound.PlayMusicLoop("musicloopwait");
+            sound.MusicOn = true;
+            sound.UpdateSoundObjects(TestGame.Step(16));
+            var instances = (Dictionary<string, SoundEffectInstance>)typeof(SoundManager)
+                .GetField("musicInstances", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sound);
+            Assert.Equal(SoundState.Playing, instances["musicloopwait"].State);
+            manager.Dispose();
+            yield break;
         }
 
         #endregion

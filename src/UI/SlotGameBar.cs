@@ -192,7 +192,7 @@ namespace LionOfNemea.UI
     }
     public void AddPunktegewinn(int addValue)
     {
-      SwitchPunkteGewinn(addValue != 0);
+      SwitchPunkteGewinn(punkteGewinn + addValue != 0);
       punkteGewinn += addValue;
       textPunktegewinn.Text = punkteGewinn.ToString();
     }

@@ -105,6 +105,7 @@ namespace LionOfNemea.Core.Net
         private static void ReadResponse(IAsyncResult result)
         {
             var state = (CasinoClientState)result.AsyncState;
+            bool answered = false;
             try
             {
                 using (var response = state.request.EndGetResponse(result))
@@ -113,12 +114,14 @@ namespace LionOfNemea.Core.Net
                     var answer = state.CreateResponse();
                     answer.Read(reader);
                     answer.errorCode = answer.GetInt("errorcode", 0);
+                    answered = true;
                     Answer(state, answer);
                 }
             }
             catch (Exception)
             {
-                Answer(state, null);
+                if (!answered)
+                    Answer(state, null);
             }
         }
 

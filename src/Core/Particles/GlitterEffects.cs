@@ -142,12 +142,12 @@ namespace LionOfNemea.Core.Particles
         public override void UnLoadContent()
         {
             items.Clear();
-            if ((textureParticle != null) && (textureParticle.IsDisposed))
+            if ((textureParticle != null) && (!textureParticle.IsDisposed))
             {
                 textureParticle.Dispose();
             }
             textureParticle = null;
-            if ((textureParticle2 != null) && (textureParticle2.IsDisposed))
+            if ((textureParticle2 != null) && (!textureParticle2.IsDisposed))
             {
                 textureParticle2.Dispose();
             }

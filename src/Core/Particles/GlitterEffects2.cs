@@ -160,7 +160,7 @@ namespace LionOfNemea.Core.Particles
                     {
                         AddAreaGlitter(color); ;
                         emittercount++;
-                        if (emittercount > MaxEmitter)
+                        if (emittercount >= MaxEmitter)
                         {
                             break;
                         }

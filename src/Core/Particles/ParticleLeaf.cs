@@ -21,6 +21,7 @@ namespace LionOfNemea.Core.Particles
         {
             Gravity = -CasinoRNG.GetNumberRange(4, 5);
             additive = CasinoRNG.GetNumberRange(1, 100) < 50;
+            rotspeed = CasinoRNG.GetNumberRangeF(50, 100);
 
             if (CasinoRNG.GetNumberRange(1, 100) > 50)
             {
@@ -34,8 +35,7 @@ namespace LionOfNemea.Core.Particles
             DeathScale = BirthScale;
             LifeTime = TimeSpan.FromMilliseconds(CasinoRNG.GetNumberRange(7000, 9000));
             addValue = CasinoRNG.GetNumberRange(30, 50) / 100.0f;
-            rotspeed = CasinoRNG.GetNumberRangeF(50, 100);
-            Rotation = MathHelper.ToRadians(CasinoRNG.GetNumberRange(0, 360));
+            Rotation = CasinoRNG.GetNumberRange(0, 360);
             base.StartAt(time);
         }
         protected override void DoUpdate(GameTime gameTime)

@@ -81,7 +81,7 @@ namespace LionOfNemea.Core.Serialization
 
         public void Save(string path)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
             using (var writer = new StreamWriter(path))
                 Write(writer);
         }

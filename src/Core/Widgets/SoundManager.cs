@@ -284,15 +284,20 @@ namespace LionOfNemea.Core.Widgets
         #endregion
 
         /// <summary>
-        /// Called each frame: the background loop comes back when the music is switched on again.
+        /// Called each frame: the background loop comes back, or starts if it was asked for while the
+        /// music was off, when the music is switched on again.
         /// </summary>
         public void UpdateSoundObjects(GameTime gameTime)
         {
             SoundEffectInstance instance;
             lock (sounds)
-                if (musicOn && musicLoop != null && !musicLoopPaused
-                    && musicInstances.TryGetValue(musicLoop, out instance) && instance.State == SoundState.Stopped)
-                    instance.Play();
+                if (musicOn && musicLoop != null && !musicLoopPaused)
+                {
+                    if (!musicInstances.TryGetValue(musicLoop, out instance))
+                        Play(music, musicInstances, musicLoop, true, 1f);
+                    else if (instance.State == SoundState.Stopped)
+                        instance.Play();
+                }
         }
 
         public void Dispose()

@@ -372,6 +372,7 @@ namespace LionOfNemea.Core.Widgets
             {
                 if (exitFlag && !exitFade)
                 {
+                    exitFlag = false;
                     DoAfterOutTransition();
                     DoDoneWidget();
                     DoExitWidget();
@@ -416,7 +417,7 @@ namespace LionOfNemea.Core.Widgets
             if ((direction < 0) && (transitionPosition <= 0) ||
                 (direction > 0) && (transitionPosition >= 1))
             {
-                transitionPosition = MathHelper.Clamp(transitionPosition, 1.0f, -1.0f);
+                transitionPosition = MathHelper.Clamp(transitionPosition, 0.0f, 1.0f);
                 return false;
             }
 

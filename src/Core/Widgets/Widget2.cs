@@ -120,7 +120,7 @@ namespace LionOfNemea.Core.Widgets
             get { return manager.FocusedWidget == this || (parent != null && parent.HasFocus); }
         }
 
-        public bool NeedUpdate
+        public virtual bool NeedUpdate
         {
             get { return visible || InTransition; }
         }
@@ -196,10 +196,13 @@ namespace LionOfNemea.Core.Widgets
         }
 
         /// <summary>
-        /// Loads this widget, then its children from the same ContentManager.
+        /// Loads this widget, then its children from the same ContentManager; a ManualLoading
+        /// widget only through ManualLoadContent.
         /// </summary>
         public void LoadContent(ContentManager content)
         {
+            if (!CanLoadContent)
+                return;
             DoLoadContent(content);
             foreach (var child in children.ToArray())
                 child.LoadContent(content);

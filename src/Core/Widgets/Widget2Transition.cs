@@ -42,7 +42,7 @@ namespace LionOfNemea.Core.Widgets
             float amount;
 
             if (TransitionTime == TimeSpan.Zero)
-                amount = TransitionDirection>0?0:1;
+                amount = 1;
             else
                 amount = (float)(gameTime.ElapsedGameTime.TotalMilliseconds / TransitionTime.TotalMilliseconds);
 
@@ -53,7 +53,7 @@ namespace LionOfNemea.Core.Widgets
             if ((TransitionDirection < 0) && (transitionPosition <= 0) ||
                 (TransitionDirection > 0) && (transitionPosition >= 1))
             {
-                transitionPosition = (TransitionDirection > 0) ? 1 : -1;
+                transitionPosition = (TransitionDirection > 0) ? 1 : 0;
                 DoUpdateTransition(gameTime);
                 
                 return false;

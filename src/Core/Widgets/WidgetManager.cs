@@ -278,7 +278,8 @@ namespace LionOfNemea.Core.Widgets
         }
 
         /// <summary>
-        /// Loads a widget from its named content, unless it loads itself (ManualLoading).
+        /// Loads a widget from its named content, unless it loads itself (ManualLoading). A ContentManager
+        /// loads for one thread at a time: the loading thread and a widget added meanwhile share it.
         /// </summary>
         private void LoadWidget(IWidget widget)
         {
@@ -286,7 +287,9 @@ namespace LionOfNemea.Core.Widgets
             var widget2 = widget as Widget2;
             if ((widget1 != null && widget1.ManualLoading) || (widget2 != null && widget2.ManualLoading))
                 return;
-            widget.LoadContent(ContentByName(widget.ContentName));
+            ContentManager content = ContentByName(widget.ContentName);
+            lock (content)
+                widget.LoadContent(content);
         }
 
         #endregion

@@ -122,7 +122,7 @@ namespace LionOfNemea.Objects.Lion
                     {
                         animationIndex++;
 
-                        if (animationIndex >= animationFrameCount - 1)
+                        if (animationIndex >= animationFrameCount)
                         {
                             if (Type == AnimationType.Loop)
                             {
@@ -143,6 +143,7 @@ namespace LionOfNemea.Objects.Lion
                             }
                             else
                             {                              
+                                animationIndex = animationFrameCount - 1;
                                 animation = false;
 
                                 if (OnFinished != null)
@@ -271,7 +272,9 @@ namespace LionOfNemea.Objects.Lion
 
                 if (stoppingAt)
                 {
+                    int stopIndex = animationIndex;
                     Enabled = !(animationIndex == stopAtIndex);
+                    animationIndex = stopIndex;
                 }
 
                 if (index != animationIndex)

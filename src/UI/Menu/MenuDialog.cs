@@ -39,8 +39,19 @@ namespace LionOfNemea.UI.Menu
 		}
 
         #region ManualLoading
-		internal static int callstate = -1;
-		internal static Vector2 showExParam = Vector2.Zero;
+		internal int callstate = -1;
+		internal Vector2 showExParam = Vector2.Zero;
+
+		/// <summary>
+		/// Also updated while a show waits for its content, so that the show comes on the game loop.
+		/// </summary>
+		public override bool NeedUpdate
+		{
+			get
+			{
+				return base.NeedUpdate || callstate >= 0;
+			}
+		}
         #endregion
 
         #region Resources
@@ -98,7 +109,7 @@ namespace LionOfNemea.UI.Menu
                     ManualLoadContent(manager.ContentByName("menu"));
                 }
 
-				TopLeft = new Vector2((float)centerAt.X / 2f - Width / 2, (float)centerAt.Y / 2f - Height / 2);
+				TopLeft = new Vector2((float)centerAt.X - Width / 2, (float)centerAt.Y - Height / 2);
 				bounds = new Rectangle((int)TopLeft.X, (int)TopLeft.Y, Width, Height);
 				savedFocus = manager.FocusedWidget;
 
@@ -307,11 +318,22 @@ namespace LionOfNemea.UI.Menu
 		
         protected void ThreadLoad(object stateInfo)
         {
-			ManualLoadContent(manager.ContentByName(ContentName));
+			ContentManager content = manager.ContentByName(ContentName);
+			lock (content)
+				ManualLoadContent(content);
 			isLoaded = true;
 			manager.InGameLoading = false;
-            this.AfterLoaded();
         }
+
+		protected override void DoUpdate(GameTime gameTime)
+		{
+			if (callstate >= 0 && isLoaded)
+			{
+				AfterLoaded();
+				callstate = -1;
+			}
+			base.DoUpdate(gameTime);
+		}
 
 		protected virtual void AfterLoaded()
 		{
