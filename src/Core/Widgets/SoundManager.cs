@@ -294,7 +294,7 @@ namespace LionOfNemea.Core.Widgets
                 if (musicOn && musicLoop != null && !musicLoopPaused)
                 {
                     if (!musicInstances.TryGetValue(musicLoop, out instance))
-                        Play(music, musicInstances, musicLoop, true, 1f);
+                        PlayMusic(musicLoop, true);
                     else if (instance.State == SoundState.Stopped)
                         instance.Play();
                 }
