@@ -87,10 +87,10 @@ namespace LionOfNemea.UI
 
     protected void CalcDimensions()
     {
-      var s = TextHelper.MeasureString(text, 10, font);
-      int h = (int)s.Y + (10 * 6);
-      bkRect = new Rectangle(0, (manager.ScreenRect.Height - 100) / 2 - h / 2, manager.ScreenRect.Width, h);
-      textPos = new Vector2(manager.ScreenRect.Width / 2, (manager.ScreenRect.Height - 100 + 4) / 2 - s.Y / 2);
+      var textSize = TextHelper.MeasureString(text, 10, font);
+      int height = (int)textSize.Y + (10 * 6);
+      bkRect = new Rectangle(0, (manager.ScreenRect.Height - 100) / 2 - height / 2, manager.ScreenRect.Width, height);
+      textPos = new Vector2(manager.ScreenRect.Width / 2, (manager.ScreenRect.Height - 100 + 4) / 2 - textSize.Y / 2);
     }
   }
 }

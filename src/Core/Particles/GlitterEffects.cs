@@ -159,24 +159,24 @@ namespace LionOfNemea.Core.Particles
         {
             if (enabled)
             {
-                List<Particle> apt = new List<Particle>();
+                List<Particle> expired = new List<Particle>();
                 for (int n = 0; n < items.Count; n++)
                 {
                     items[n].Update(gameTime);
                     if ((!items[n].Enabled) && (!items[n].Loop))
                     {
-                        apt.Add(items[n]);
+                        expired.Add(items[n]);
                     }
                 }
 
-                for (int n = 0; n < apt.Count; n++)
+                for (int n = 0; n < expired.Count; n++)
                 {
-                    items.Remove(apt[n]);
+                    items.Remove(expired[n]);
                 }
 
                 if (AutoEmit)
                 {
-                    for (int n = 0; n < apt.Count; n++)
+                    for (int n = 0; n < expired.Count; n++)
                     {
                         AddRandomFlow(color); ;
                     }

@@ -50,12 +50,12 @@ namespace LionOfNemea.Core.Particles
         {
             if (Enabled)
             {
-                Texture2D text = (additive) ? TextureAdditive : Texture;
+                Texture2D texture = (additive) ? TextureAdditive : Texture;
                 batch.Begin();
 
                 try
                 {
-                    batch.Draw(text, position, null, color, MathHelper.ToRadians(Rotation), Vector2.Zero, scale, SpriteEffects.None, 0.0f);
+                    batch.Draw(texture, position, null, color, MathHelper.ToRadians(Rotation), Vector2.Zero, scale, SpriteEffects.None, 0.0f);
                 }
                 finally
                 {
@@ -68,7 +68,7 @@ namespace LionOfNemea.Core.Particles
 
                     try
                     {
-                        batch.Draw(text, position, null, color * addValue, MathHelper.ToRadians(Rotation), Vector2.Zero, scale, SpriteEffects.None, 0.0f);
+                        batch.Draw(texture, position, null, color * addValue, MathHelper.ToRadians(Rotation), Vector2.Zero, scale, SpriteEffects.None, 0.0f);
                     }
                     finally
                     {

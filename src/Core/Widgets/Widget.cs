@@ -282,10 +282,10 @@ namespace LionOfNemea.Core.Widgets
         {
             get 
             {
-                bool out_focus = (manager.FocusedWidget == this);
+                bool focused = (manager.FocusedWidget == this);
                 if (parent != null)
-                    out_focus = out_focus || parent.HasFocus;
-                return out_focus;
+                    focused = focused || parent.HasFocus;
+                return focused;
             }
         }
 

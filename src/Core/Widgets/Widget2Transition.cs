@@ -229,8 +229,8 @@ namespace LionOfNemea.Core.Widgets
                 amount = 1f - amount;
             }
 
-            float losAmount = distance * amount * TransitionDirection;
-            float wPosY = widgetOrigin.Y - losAmount;
+            float slideAmount = distance * amount * TransitionDirection;
+            float wPosY = widgetOrigin.Y - slideAmount;
 
             Widget.TopLeft = new Vector2(widgetOrigin.X, wPosY);
         }
@@ -256,9 +256,9 @@ namespace LionOfNemea.Core.Widgets
                 amount = 1f - amount;
             }
 
-            float losAmount = distance * amount;
+            float slideAmount = distance * amount;
 
-            Widget.TopLeft = new Vector2(widgetOrigin.X, widgetOrigin.Y + losAmount);
+            Widget.TopLeft = new Vector2(widgetOrigin.X, widgetOrigin.Y + slideAmount);
         }
     }
 }

@@ -83,9 +83,9 @@ namespace LionOfNemea.GameScreens.Lion
                 0.65f, 0.65f, 0.65f,
                 };
 
-        public static Vector2 TextPosition(int a, int b)
+        public static Vector2 TextPosition(int symbolIndex, int row)
         {
-            return new Vector2(Position[a].X, Position[a].Y + b * TextLineOffset[a]);
+            return new Vector2(Position[symbolIndex].X, Position[symbolIndex].Y + row * TextLineOffset[symbolIndex]);
         }
 
         public static string FormatPayout(int payout, SpriteFont font)
@@ -194,17 +194,17 @@ namespace LionOfNemea.GameScreens.Lion
                     case 0:
                         spriteBatch.Draw(textureSymbols, Position + new Vector2(21, 69), color);
 
-                        for (int a = text.GetLowerBound(0); a < text.GetUpperBound(0); a++)
-                            for (int b = 0; b < PayTableHelper.TextCount[a]; b++)
-                                DrawScore(spriteBatch, a, b, color);
+                        for (int symbolIndex = text.GetLowerBound(0); symbolIndex < text.GetUpperBound(0); symbolIndex++)
+                            for (int row = 0; row < PayTableHelper.TextCount[symbolIndex]; row++)
+                                DrawScore(spriteBatch, symbolIndex, row, color);
                         break;
                     case 1:
                         spriteBatch.Draw(textureScatter, Position + new Vector2(183, 94), color);
                         break;
                     case 2:
                         spriteBatch.Draw(textureWild, Position + new Vector2(213, 133), color);
-                        for (int b = 0; b < PayTableHelper.TextCount[8]; b++)
-                            DrawScore(spriteBatch, 8, b, color);
+                        for (int row = 0; row < PayTableHelper.TextCount[8]; row++)
+                            DrawScore(spriteBatch, 8, row, color);
                         break;
                     case 3:
                         TextHelper.DrawTextEx(spriteBatch, fontInfo, rulesTitel, Position + new Vector2(Width / 2, 71), TextAlignment.taCenter, 1f, Color.Black);
@@ -282,20 +282,20 @@ namespace LionOfNemea.GameScreens.Lion
 
         protected void UpdatePayOut(float value, Boolean feature)
         {
-            for (int a = text.GetLowerBound(0); a <= text.GetUpperBound(0); a++)
-                for (int b = 0; b < PayTableHelper.TextCount[a]; b++)
+            for (int symbolIndex = text.GetLowerBound(0); symbolIndex <= text.GetUpperBound(0); symbolIndex++)
+                for (int row = 0; row < PayTableHelper.TextCount[symbolIndex]; row++)
                 {
-                    int temp = (int)(OddsTable.GetMultiplier(PayTableHelper.GetSlotSymbol(a), 5 - b, player.LineCount) * value);
-                    text[a, b] = PayTableHelper.FormatPayout(temp, font);
+                    int payout = (int)(OddsTable.GetMultiplier(PayTableHelper.GetSlotSymbol(symbolIndex), 5 - row, player.LineCount) * value);
+                    text[symbolIndex, row] = PayTableHelper.FormatPayout(payout, font);
                 }
             rulesText = MultiLanguageSupport.GetLocalizedStringList("paytable_rules_text", new String[] { MultiLanguageSupport.FormatNumber(player.GambleLimit, fontInfo, "N0"), player.minBet.ToString() });
         }
 
-        protected void DrawScore(SpriteBatch batch, int a, int b, Color color)
+        protected void DrawScore(SpriteBatch batch, int symbolIndex, int row, Color color)
         {
 
-            TextHelper.DrawTextEx(batch, font, text[a, b], PayTableHelper.TextPosition(a, b) + Position + new Vector2(0, -1), TextAlignment.taRight, PayTableHelper.TextScale[a], new Color(255, 215, 179));
-            TextHelper.DrawTextEx(batch, font, text[a, b], PayTableHelper.TextPosition(a, b) + Position, TextAlignment.taRight, PayTableHelper.TextScale[a], new Color(75, 34, 0));
+            TextHelper.DrawTextEx(batch, font, text[symbolIndex, row], PayTableHelper.TextPosition(symbolIndex, row) + Position + new Vector2(0, -1), TextAlignment.taRight, PayTableHelper.TextScale[symbolIndex], new Color(255, 215, 179));
+            TextHelper.DrawTextEx(batch, font, text[symbolIndex, row], PayTableHelper.TextPosition(symbolIndex, row) + Position, TextAlignment.taRight, PayTableHelper.TextScale[symbolIndex], new Color(75, 34, 0));
         }
 
         protected void ThreadLoadingContent(object stateInfo)

@@ -114,18 +114,18 @@ namespace LionOfNemea.Reels.Lion
             spriteBatch.Begin();
             try
             {
-                Texture2D texture1;
+                Texture2D lineTexture;
 
                 switch (LineCount)
                 {
-                    case 15: texture1 = texture[1]; break;
-                    case 10: texture1 = texture[2]; break;
-                    case 20: texture1 = texture[0]; break;
-                    default: texture1 = texture[3]; break;
+                    case 15: lineTexture = texture[1]; break;
+                    case 10: lineTexture = texture[2]; break;
+                    case 20: lineTexture = texture[0]; break;
+                    default: lineTexture = texture[3]; break;
                 }
 
-                if (texture1 != null)
-                    spriteBatch.Draw(texture1, new Vector2(174, 122 + ReelInfo.ReelOffsY), FadeColor);
+                if (lineTexture != null)
+                    spriteBatch.Draw(lineTexture, new Vector2(174, 122 + ReelInfo.ReelOffsY), FadeColor);
             }
             finally
             {

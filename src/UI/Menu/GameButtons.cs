@@ -166,10 +166,10 @@ namespace LionOfNemea.UI.Menu
 			Vector2 pos = Position;
 			for (int i = Games.GetLowerBound (0); i <= Games.GetUpperBound (0); i++)
 			{
-				Rectangle rect1 = new Rectangle((int) position.X - 1, (int) position.Y - 1, 2, 2);
-				Rectangle rect2 = new Rectangle((int) pos.X, (int) pos.Y, width, height);
+				Rectangle touchRect = new Rectangle((int) position.X - 1, (int) position.Y - 1, 2, 2);
+				Rectangle buttonRect = new Rectangle((int) pos.X, (int) pos.Y, width, height);
 
-				if (rect2.Intersects(rect1)) 
+				if (buttonRect.Intersects(touchRect)) 
 				{
 					if (Games[i] != MultiGameType.None) 
 					{

@@ -296,16 +296,16 @@ namespace LionOfNemea.UI.Menu
 
 		protected bool IntersectWithCloseButton(Vector2 position)
 		{
-			Rectangle AOther = new Rectangle((int)position.X - 1, (int)position.Y - 1, 2, 2);
+			Rectangle touchRect = new Rectangle((int)position.X - 1, (int)position.Y - 1, 2, 2);
             Vector2 pos = this.Position + new Vector2(this.Width - 22 - textureCloseButton.Width, 18);
-			Rectangle ACloseButton = new Rectangle((int)pos.X, (int)pos.Y, textureCloseButton.Width, textureCloseButton.Height);
-			ACloseButton.Inflate(20, 20);
-			return ACloseButton.Intersects(AOther);
+			Rectangle closeButtonRect = new Rectangle((int)pos.X, (int)pos.Y, textureCloseButton.Width, textureCloseButton.Height);
+			closeButtonRect.Inflate(20, 20);
+			return closeButtonRect.Intersects(touchRect);
 		}
         protected bool IntersectsWithDialog(Vector2 position)
         {
-            Rectangle A = new Rectangle((int)position.X - 1, (int)position.Y - 1, 2, 2);
-            return bounds.Intersects(A);
+            Rectangle touchRect = new Rectangle((int)position.X - 1, (int)position.Y - 1, 2, 2);
+            return bounds.Intersects(touchRect);
         }
 
         protected internal override void DoAfterOutTransition()

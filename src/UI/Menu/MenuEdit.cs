@@ -60,12 +60,12 @@ namespace LionOfNemea.UI.Menu
 			SpriteBatchExtension.Begin(spriteBatch);
 			try
 			{
-                float Alpha = 1;
+                float alpha = 1;
                 if (!Enabled)
-                    Alpha = 0.5f;
-                float MColor = (color.A/255f) * Alpha;
+                    alpha = 0.5f;
+                float opacity = (color.A/255f) * alpha;
 
-				spriteBatch.Draw(texture, Position, sourceRect, Color.White * MColor, 
+				spriteBatch.Draw(texture, Position, sourceRect, Color.White * opacity, 
 					0f, Vector2.Zero, Scale, SpriteEffects.None, 0f);
 				
                 if (Text != "")
@@ -80,7 +80,7 @@ namespace LionOfNemea.UI.Menu
 
                     textPos.Y += YOffset * Scale;
                     TextHelper.DrawTextEx(spriteBatch, font, Text, textPos,
-                        Alignment, Scale, TextColor * MColor);
+                        Alignment, Scale, TextColor * opacity);
                 }
 			}
 			finally

@@ -67,8 +67,8 @@ namespace LionOfNemea.UI.Menu
 		
 		protected bool IntersectWith(Vector2 position)
 		{
-			Rectangle A = new Rectangle((int)position.X - 1, (int)position.Y - 1, 2,2);
-			return Bounds.Intersects(A);
+			Rectangle touchRect = new Rectangle((int)position.X - 1, (int)position.Y - 1, 2,2);
+			return Bounds.Intersects(touchRect);
 		}
 		
 		protected void InitRects()
