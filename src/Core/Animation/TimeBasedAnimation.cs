@@ -179,8 +179,8 @@ namespace LionOfNemea.Core.Animation{
 			var result = rect;
 			result.Inflate((int)(scale.X * Position), (int)(scale.Y * Position));
 			
-			var inflated = new Vector2((float)result.Width / (float)rect.Width,
-			                              (float)result.Height / (float)rect.Height);
+			var inflated = new Vector2((float)result.Width / rect.Width,
+			                              (float)result.Height / rect.Height);
 			
 			var max =( inflated.X < inflated.Y ? inflated.X : inflated.Y) - 1.0f;
 			
@@ -198,8 +198,8 @@ namespace LionOfNemea.Core.Animation{
 			var result = rect;
 			result.Inflate((int)(scale.X * 1.0f), (int)(scale.Y * 1.0f));
 			
-			var inflated = new Vector2((float)result.Width / (float)rect.Width,
-			                              (float)result.Height / (float)rect.Height);
+			var inflated = new Vector2((float)result.Width / rect.Width,
+			                              (float)result.Height / rect.Height);
 			
 			var max =( inflated.X < inflated.Y ? inflated.X : inflated.Y) - 1.0f;
 			

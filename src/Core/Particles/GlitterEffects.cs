@@ -178,7 +178,7 @@ namespace LionOfNemea.Core.Particles
                 {
                     for (int n = 0; n < expired.Count; n++)
                     {
-                        AddRandomFlow(color); ;
+                        AddRandomFlow(color);
                     }
                 }
             }

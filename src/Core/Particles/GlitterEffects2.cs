@@ -43,9 +43,7 @@ namespace LionOfNemea.Core.Particles
 
         public void AddAreaGlitter(Color color)
         {
-            Particle p = null;
-
-            p = new Particle();
+            Particle p = new Particle();
             p.Texture = textureParticle;
             p.BirthColor = color;
             p.DeathColor = color;
@@ -158,7 +156,7 @@ namespace LionOfNemea.Core.Particles
                 {
                     for (int n = 0; n < expired.Count; n++)
                     {
-                        AddAreaGlitter(color); ;
+                        AddAreaGlitter(color);
                         emittercount++;
                         if (emittercount >= MaxEmitter)
                         {

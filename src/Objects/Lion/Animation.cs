@@ -255,9 +255,9 @@ namespace LionOfNemea.Objects.Lion
 
                 int index = animationIndex;
 
-                animationIndex = (int)(time * (float)animationFramesPerSecond) % animationFrameCount;
+                animationIndex = (int)(time * animationFramesPerSecond) % animationFrameCount;
 
-                totalAnimationFrames += (int)(time * (float)animationFramesPerSecond / (float)AnimationFrameCount);
+                totalAnimationFrames += (int)(time * animationFramesPerSecond / AnimationFrameCount);
 
                 if (animationType == AnimationType.RunOnce)
                 {

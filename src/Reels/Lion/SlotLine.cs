@@ -162,7 +162,7 @@ namespace LionOfNemea.Reels.Lion
                 else
                 {
                     timeLeft -= elapsed;
-                    offset = ReelInfo.Height * (float)MathHelper.Clamp((float)(1 - timeLeft / NudgeTime), 0f, 1f);
+                    offset = ReelInfo.Height * MathHelper.Clamp((float)(1 - timeLeft / NudgeTime), 0f, 1f);
                     if (timeLeft <= 0)
                         Land();
                 }

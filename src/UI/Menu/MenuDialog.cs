@@ -109,7 +109,7 @@ namespace LionOfNemea.UI.Menu
                     ManualLoadContent(manager.ContentByName("menu"));
                 }
 
-				TopLeft = new Vector2((float)centerAt.X - Width / 2, (float)centerAt.Y - Height / 2);
+				TopLeft = new Vector2(centerAt.X - Width / 2, centerAt.Y - Height / 2);
 				bounds = new Rectangle((int)TopLeft.X, (int)TopLeft.Y, Width, Height);
 				savedFocus = manager.FocusedWidget;
 
