@@ -8,6 +8,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using LionOfNemea.Core.Interfaces;
+using LionOfNemea.Core.SpriteBatchExt;
 
 namespace LionOfNemea.Core.Widgets
 {
@@ -27,7 +28,7 @@ namespace LionOfNemea.Core.Widgets
         private readonly TimerController timer = new TimerController();
         private readonly BlinkState blinkState = new BlinkState();
         private readonly SoundManager soundManager = new SoundManager();
-        private readonly Rectangle screenRect = new Rectangle(0, 0, 1280, 720);
+        private readonly Rectangle screenRect = new Rectangle(0, 0, SpriteBatchExtension.ScreenWidth, SpriteBatchExtension.ScreenHeight);
         private SpriteBatch spriteBatch;
         private IWidget focusedWidget;
         private bool loadingStarted;

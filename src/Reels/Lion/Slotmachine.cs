@@ -309,7 +309,7 @@ namespace LionOfNemea.Reels.Lion
 			oldStopValues = new SlotMatrix();
 
 			payLines = new PayLines((GameSettings.WaysToWin ? PayLineMode.Ways : PayLineMode.Lines));
-			animationMap = new int[5, 4];
+			animationMap = new int[SlotMatrix.ReelCount, SlotMatrix.RowCount];
 			dlgBox = dlgbox;
 			aniPlayer = new AnimationPlayer(manager, this);
 			aniPlayer.Visible = true;
@@ -363,7 +363,7 @@ namespace LionOfNemea.Reels.Lion
 		/// </summary>
 		public override void Initialize()
 		{
-			PARSheet.Initialize(5, 4);
+			PARSheet.Initialize(SlotMatrix.ReelCount, SlotMatrix.RowCount);
 			manager.Timer.AddTimer("finished_wait", TimeSpan.FromMilliseconds(320));
 			manager.Timer.AddTimer("animation_wait", TimeSpan.FromSeconds(2));
 			manager.Timer.AddTimer("animation_delay", TimeSpan.FromMilliseconds(500));
@@ -458,7 +458,7 @@ namespace LionOfNemea.Reels.Lion
 			if (slotState == SlotMachineState.Nudge)
 			{
 				bool readyForNextSpin = true; 
-				for(int i = 0; i < 5; i++ )
+				for(int i = 0; i < SlotMatrix.ReelCount; i++ )
                 {
                     if (!slotLines[i].Stopped && stopValues.IsNudge(i))
                     {
@@ -748,7 +748,7 @@ namespace LionOfNemea.Reels.Lion
 			int slotTop = 65 + ReelInfo.ReelOffsY;
 			int slotLeft = 157;
 
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i < SlotMatrix.ReelCount; i++)
 			{
 				SlotLine line = new SlotLine(manager, this, i);
 				line.X = slotLeft;
@@ -943,7 +943,7 @@ namespace LionOfNemea.Reels.Lion
 		/// </summary>
 		public void StartSlotAnimationByMap()
 		{
-			int[,] map = new int[5, 4];
+			int[,] map = new int[SlotMatrix.ReelCount, SlotMatrix.RowCount];
 			payLines.ToAnimationMap(ref map);
 			bool winAlert = PayLines.WinAlert;
 
@@ -965,7 +965,7 @@ namespace LionOfNemea.Reels.Lion
 								slotAnimations.Animate(slotIndex, symbolIndex, SlotAnimationType.WildText, true, false);
 							}
 
-							if (type == SlotAnimationType.Scatter1 && symbolIndex + 1 < 4)
+							if (type == SlotAnimationType.Scatter1 && symbolIndex + 1 < SlotMatrix.RowCount)
 							{
 								slotAnimations.Animate(slotIndex, symbolIndex + 1, SlotAnimationType.Scatter2, false, false);
 								slotLines[slotIndex].SetAnimation(symbolIndex + 1, true);
@@ -991,7 +991,7 @@ namespace LionOfNemea.Reels.Lion
 		/// </summary>
 		public void SwitchLightByMap()
 		{
-			int[,] map = new int[5, 4];
+			int[,] map = new int[SlotMatrix.ReelCount, SlotMatrix.RowCount];
 			payLines.ToAnimationMap(ref map);
 
 			for (int slotIndex = map.GetLowerBound(0); slotIndex <= map.GetUpperBound(0); slotIndex++)
@@ -1009,7 +1009,7 @@ namespace LionOfNemea.Reels.Lion
 		/// <param name="line"></param>
 		public void SwitchLightByLine(PayLine line)
 		{
-			int[,] map = new int[5, 4];
+			int[,] map = new int[SlotMatrix.ReelCount, SlotMatrix.RowCount];
 			line.ToAnimationMap(ref map, true);
 
 			for (int slotIndex = map.GetLowerBound(0); slotIndex <= map.GetUpperBound(0); slotIndex++)
@@ -1053,7 +1053,7 @@ namespace LionOfNemea.Reels.Lion
 		{
 			foreach (SlotLine line in slotLines)
 			{
-				for (int i = 0; i < 4; i++)
+				for (int i = 0; i < SlotMatrix.RowCount; i++)
 				{
 					line.SetAnimation(i, false);
 					line.SwitchLight(i, true);
