@@ -370,20 +370,20 @@ namespace LionOfNemea.UI
       buttons[(int)btnBetDec.Button] = btnBetDec;
 
       textPunktespeicher = new SpriteFontText(manager, this, @"Gamebar/FontScoreSmall");
-      textPunktespeicher.Alignment = LionOfNemea.Core.UI2.TextAlignment.taRight;
+      textPunktespeicher.Alignment = TextAlignment.taRight;
       textPunktespeicher.Spacing = -1;
       textPunktespeicher.TopLeft = new Vector2(531, 51);
       textPunktespeicher.TextColor = Color.White;
 
       textEinsatz = new SpriteFontText(manager, this, @"Gamebar/FontScoreSmall");
-      textEinsatz.Alignment = LionOfNemea.Core.UI2.TextAlignment.taRight;
+      textEinsatz.Alignment = TextAlignment.taRight;
       textEinsatz.TopLeft = new Vector2(757, 51);
       textEinsatz.Spacing = -1;
       textEinsatz.TextColor = Color.White;
 
       textPunktegewinn = new SpriteFontText(manager, this, @"Gamebar/FontScore");
       textPunktegewinn.TopLeft = new Vector2(980, 56);
-      textPunktegewinn.Alignment = LionOfNemea.Core.UI2.TextAlignment.taCenter;
+      textPunktegewinn.Alignment = TextAlignment.taCenter;
       textPunktegewinn.Spacing = -1;
       textPunktegewinn.TextColor = Color.White;
       textPunktegewinn.Text = "0";
@@ -392,27 +392,27 @@ namespace LionOfNemea.UI
 
       textStatusBig = new SpriteFontText(manager, this, @"Gamebar/fontMessage");
       textStatusBig.TopLeft = new Vector2(980, 56);
-      textStatusBig.Alignment = LionOfNemea.Core.UI2.TextAlignment.taCenter;
+      textStatusBig.Alignment = TextAlignment.taCenter;
       textStatusBig.Spacing = 2;
       textStatusBig.TextColor = Color.Yellow;
       textStatusBig.Text = MultiLanguageSupport.GetLocalizedString("status_luck");
 
       textFreeGames = new SpriteFontText(manager, this, @"Gamebar/fontMessage");
-      textFreeGames.Alignment = LionOfNemea.Core.UI2.TextAlignment.taCenter;
+      textFreeGames.Alignment = TextAlignment.taCenter;
       textFreeGames.TopLeft = new Vector2(623, 51);
       textFreeGames.TextColor = Color.Yellow;
       textFreeGames.Spacing = 2;
       textFreeGames.Visible = false;
 
       textEinsatzFreeGames = new SpriteFontText(manager, this, @"Gamebar/fontScoreSmall");
-      textEinsatzFreeGames.Alignment = LionOfNemea.Core.UI2.TextAlignment.taRight;
+      textEinsatzFreeGames.Alignment = TextAlignment.taRight;
       textEinsatzFreeGames.TopLeft = new Vector2(830, 51);
       textEinsatzFreeGames.Spacing = -1;
       textEinsatzFreeGames.TextColor = Color.White;
       textEinsatzFreeGames.Visible = false;
 
       textLineWin = new SpriteFontText(manager, this, @"Gamebar/fontMessage");
-      textLineWin.Alignment = LionOfNemea.Core.UI2.TextAlignment.taLeft;
+      textLineWin.Alignment = TextAlignment.taLeft;
       textLineWin.TopLeft = new Vector2(56, -14);
       textLineWin.TextColor = Color.White;
       textLineWin.ShadowOffset = new Vector2(0, 1);
@@ -422,7 +422,7 @@ namespace LionOfNemea.UI
       textLineWin.Spacing = 2;
 
       textGameWin = new SpriteFontText(manager, this, @"Gamebar/fontMessage");
-      textGameWin.Alignment = LionOfNemea.Core.UI2.TextAlignment.taRight;
+      textGameWin.Alignment = TextAlignment.taRight;
       textGameWin.TopLeft = new Vector2(1217, -14);
       textGameWin.TextColor = Color.White;
       textGameWin.ShadowOffset = new Vector2(0, 1);
@@ -433,7 +433,7 @@ namespace LionOfNemea.UI
 
       textStatus = new SpriteFontText(manager, this, @"Gamebar/fontMessage");
       textStatus.Spacing = 2;
-      textStatus.Alignment = LionOfNemea.Core.UI2.TextAlignment.taCenter;
+      textStatus.Alignment = TextAlignment.taCenter;
       textStatus.TopLeft = new Vector2(640, -15);
       textStatus.TextColor = Color.White;
       textStatus.ShadowOffset = new Vector2(1, 1);

@@ -117,7 +117,7 @@ namespace LionOfNemea.Core.GameObjects{
 		{
 		}
 		
-		protected override void DoHandleInput (TouchCollection touchState, System.Collections.Generic.List<GestureSample> gestures)
+		protected override void DoHandleInput (TouchCollection touchState, List<GestureSample> gestures)
 		{
 			bool pressed = false;
 			Vector2 position = Vector2.Zero;
@@ -422,7 +422,7 @@ namespace LionOfNemea.Core.GameObjects{
 			}
 		}
 		
-		protected override void DoHandleInput (TouchCollection touchState, System.Collections.Generic.List<GestureSample> gestures)
+		protected override void DoHandleInput (TouchCollection touchState, List<GestureSample> gestures)
 		{
 			
 		}

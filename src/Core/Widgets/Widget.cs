@@ -453,7 +453,7 @@ namespace LionOfNemea.Core.Widgets
         /// <param name="gestures">
         /// The current gestures.
         /// </param>
-        public virtual void HandleInput(TouchCollection touchState, System.Collections.Generic.List<GestureSample> gestures)
+        public virtual void HandleInput(TouchCollection touchState, List<GestureSample> gestures)
         {
         }
 

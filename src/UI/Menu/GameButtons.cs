@@ -114,7 +114,7 @@ namespace LionOfNemea.UI.Menu
 			base.Update (gameTime);
 		}
 
-		public override void HandleInput (TouchCollection touchState, System.Collections.Generic.List<Microsoft.Xna.Framework.Input.Touch.GestureSample> gestures)
+		public override void HandleInput (TouchCollection touchState, List<GestureSample> gestures)
 		{
 			if (locked)
 				return;

@@ -221,8 +221,8 @@ namespace LionOfNemea.UI.Menu
 
 			isLoaded = false;
 			 manager.ContentByName(ContentName).Unload();
-			System.GC.Collect();
-			System.GC.WaitForPendingFinalizers();
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
 
 			base.UnLoadContent();
 		}

@@ -117,8 +117,8 @@ namespace LionOfNemea.UI.Menu.Games
             widgetManager = null;
 			MultiLanguageSupport.UnInitialize();
 
-            System.GC.Collect();
-            System.GC.WaitForPendingFinalizers();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
 
 			DoOnExitGame();
         }
