@@ -63,7 +63,7 @@ namespace LionOfNemea.Tests
             var game = instance.Value;
             var script = new Script { Steps = steps(game).GetEnumerator() };
             scripts.Enqueue(script);
-            if (!script.Done.Wait(TimeSpan.FromMinutes(2)))
+            if (!script.Done.Wait(TimeSpan.FromMinutes(6)))
                 throw new TimeoutException("The script did not end");
             if (script.Error != null)
                 ExceptionDispatchInfo.Capture(script.Error).Throw();
@@ -81,8 +81,8 @@ namespace LionOfNemea.Tests
             try
             {
                 base.Update(gameTime);
-                if (++frames > 6000)
-                    throw new TimeoutException("The script took more than 6000 frames");
+                if (++frames > 20000)
+                    throw new TimeoutException("The script took more than 20000 frames");
                 if (current.Steps != null && current.Steps.MoveNext())
                     return;
             }

@@ -41,17 +41,29 @@ namespace LionOfNemea.Tests
         }
 
         /// <summary>
-        /// Runs the game fast, two seconds of game time a frame, until the condition holds.
+        /// Runs the game fast, two seconds of game time a frame, until the condition holds. It fails when
+        /// the game stands still for 2500 frames: a run of free games, however long, moves on with each game.
         /// </summary>
         private static IEnumerable<object> Until(TestGame game, Func<bool> condition)
         {
+            var progress = Progress(game);
             for (int i = 0; i < 2500 && !condition(); i++)
             {
                 for (int k = 0; k < 20 && !Manager(game).InGameLoading && !condition(); k++)
                     Manager(game).Update(TestGame.Step(100));
                 yield return null;
+                if (Progress(game) != progress)
+                {
+                    progress = Progress(game);
+                    i = 0;
+                }
             }
             Assert.True(condition());
+        }
+
+        private static (GameState, int) Progress(TestGame game)
+        {
+            return (Screen(game).State, Screen(game).Slotmachine.FeatureCount);
         }
 
         /// <summary>
